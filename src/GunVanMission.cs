@@ -1028,12 +1028,11 @@ namespace GTAO_TheGunVanInSP
         }
 
         /// <summary>
-        /// Takes the square root of what GET_DISTANCE_BETWEEN_COORDS returns, so it agrees with
-        /// GetDistance_VDIST2 only while both read that value the same way.
+        /// Takes the square root of the squared distance that VDIST2 returns.
         /// </summary>
         public static float GetDistance(Vector3 _1, Vector3 _2)
         {
-            var distance = Function.Call<float>(Hash.GET_DISTANCE_BETWEEN_COORDS, _1.X, _1.Y, _1.Z, _2.X, _2.Y, _2.Z);
+            var distance = Function.Call<float>(Hash.VDIST2, _1.X, _1.Y, _1.Z, _2.X, _2.Y, _2.Z);
             distance = (float)Math.Sqrt(distance);
             return (float)distance;
         }
@@ -1208,7 +1207,6 @@ namespace GTAO_TheGunVanInSP
 
                 if (GTAO_GunVan_Objects.Entities[0].Entity != null)
                 {
-                    GTAO_GunVan_Objects.Entities[0].Entity.IsPositionFrozen = false;
                     // Hides the rifle prop; only its position and heading are used to place the
                     // display gun.
                     GTAO_GunVan_Objects.Entities[2].Entity.Opacity = 0;
@@ -1269,7 +1267,6 @@ namespace GTAO_TheGunVanInSP
                 }
                 if (Callable_GunVan_Objects.Entities[0].Entity != null)
                 {
-                    Callable_GunVan_Objects.Entities[0].Entity.IsPositionFrozen = false;
                     Callable_GunVan_Objects.Entities[2].Entity.Opacity = 0;
                     Vehicle GunVan = ((Vehicle)Callable_GunVan_Objects.Entities[0].Entity);
                     if (!GunVan.Doors[VehicleDoorIndex.Trunk].IsOpen)
@@ -1319,10 +1316,8 @@ namespace GTAO_TheGunVanInSP
 
 
         /// <summary>
-        /// Compares against Radius squared, so the result is right only if
-        /// GET_DISTANCE_BETWEEN_COORDS returns a plain distance squared here; with a plain
-        /// distance, a radius of 2 tests against 4. Sign must be exactly "&lt;=", "&lt;", "&gt;="
-        /// or "&gt;"; any other string returns false.
+        /// Compares the squared distance that VDIST2 returns against Radius squared. Sign must be
+        /// exactly "&lt;=", "&lt;", "&gt;=" or "&gt;"; any other string returns false.
         /// </summary>
         public static bool GetDistance_VDIST2(Vector3 _1, Vector3 _2, string Sign, float Radius)
         {
@@ -1330,7 +1325,7 @@ namespace GTAO_TheGunVanInSP
             // Squared once here so each comparison below is a single float check, e.g. Radius 1.5
             // becomes 2.25.
             float radius = Radius * Radius;
-            float distance = Function.Call<float>(Hash.GET_DISTANCE_BETWEEN_COORDS, _1.X, _1.Y, _1.Z, _2.X, _2.Y, _2.Z);
+            float distance = Function.Call<float>(Hash.VDIST2, _1.X, _1.Y, _1.Z, _2.X, _2.Y, _2.Z);
             if (Sign.Equals("<="))
             {
                 if (distance <= radius)
