@@ -105,10 +105,10 @@ namespace GTA.Native
                 case Hash.GET_NTH_CLOSEST_VEHICLE_NODE_ID:
                     return NthClosestNode(VectorAt(a, 0), IntAt(a, 3));
                 case Hash.IS_VEHICLE_NODE_ID_VALID:
-                    return IntAt(a, 0) >= 1 && IntAt(a, 0) <= nodes.Count;
+                    return IsNode(IntAt(a, 0));
                 case Hash.GET_VEHICLE_NODE_POSITION:
                     int node = IntAt(a, 0);
-                    ((OutputArgument)a[1].Value).Value = node >= 1 && node <= nodes.Count ? nodes[node - 1] : Vector3.Zero;
+                    ((OutputArgument)a[1].Value).Value = IsNode(node) ? nodes[node - 1] : Vector3.Zero;
                     return null;
                 case Hash.BEGIN_TEXT_COMMAND_DISPLAY_HELP:
                     helpText = "";
@@ -142,6 +142,11 @@ namespace GTA.Native
                 default:
                     return null;
             }
+        }
+
+        static bool IsNode(int id)
+        {
+            return id >= 1 && id <= nodes.Count;
         }
 
         static int IntAt(InputArgument[] a, int index)

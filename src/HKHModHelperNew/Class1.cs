@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using GTA;
@@ -64,8 +65,9 @@ namespace HKHModHelperNew
                     item.Activated += (sender, e) => Buy(good);
                     groupMenu.Add(item);
                 }
-                groupMenu.Shown += (sender, e) => ShowGun(goods[groupMenu.SelectedIndex]);
-                groupMenu.SelectedIndexChanged += (sender, e) => ShowGun(goods[groupMenu.SelectedIndex]);
+                EventHandler showSelected = (sender, e) => ShowGun(goods[groupMenu.SelectedIndex]);
+                groupMenu.Shown += showSelected;
+                groupMenu.SelectedIndexChanged += showSelected;
                 groupMenu.Closed += (sender, e) => RemoveGun();
             }
         }
