@@ -155,6 +155,11 @@ namespace GTAO_TheGunVanInSP
         public void loadMenu(iFruitAddon2.iFruitContact contact)
         {
             ifruit.Close();
+            // The earlier seller goes with the earlier van, so calling again leaves no ped behind.
+            if (SellerPed != null)
+            {
+                SellerPed.Delete();
+            }
             // The rebuild deletes every earlier entity in Callable_GunVan_Objects first, so
             // calling again replaces the van instead of adding a second one.
             Callable_GunVan_Objects.CreateEntites(false);
