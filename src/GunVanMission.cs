@@ -1003,6 +1003,11 @@ namespace GTAO_TheGunVanInSP
 
                 Callable_GunVan_Objects.DeleteEntites();
             }
+            // Closing the menus makes the shop delete the display gun it shows.
+            if (GLmodLemonUIObjectPool != null)
+            {
+                GLmodLemonUIObjectPool.HideAll();
+            }
         }
         /// <summary>
         /// Help text is sent in pieces of at most 99 characters, e.g. 150 characters go as 99 and

@@ -50,6 +50,14 @@ namespace LemonUI
             menus.Add(menu);
         }
 
+        public void HideAll()
+        {
+            foreach (NativeMenu menu in menus)
+            {
+                menu.Visible = false;
+            }
+        }
+
         /// <summary>
         /// Each menu that is visible when this starts takes this frame's controls once.
         /// </summary>

@@ -138,6 +138,10 @@ namespace GunVanTests
             iFruitAddon2.CustomiFruit.Dial("Gun Van");
             Run(3.5f);
             Assert.NotNull(mission.SellerPed);
+            Player.Position = BehindTimedVan(2.5f);
+            Press(GTA.Control.Context);
+            Press(GTA.Control.FrontendAccept);
+            Assert.Single(WeaponProps("w_pi_pistol"));
             mission.Abort();
             Assert.Equal(new Entity[] { Player }, World.GetAllEntities());
             Assert.Empty(World.GetAllBlips());
