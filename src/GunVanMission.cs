@@ -98,39 +98,39 @@ namespace GTAO_TheGunVanInSP
         public static Vector3 GenerateSpawnPos(Vector3 desiredPos, Nodetype roadtype, bool sidewalk)
         {
             Vector3 pos = Vector3.Zero;
-            bool raod = false;
+            bool offroad = false;
             OutputArgument outArg = new OutputArgument();
-            int raodRange = 1;
-            int raodType = 0;
+            int nodeIndex = 1;
+            int nodeType = 0;
 
             if (roadtype == Nodetype.AnyRoad)
-                raodType = 1;
+                nodeType = 1;
 
             if (roadtype == Nodetype.Road)
-                raodType = 0;
+                nodeType = 0;
 
             if (roadtype == Nodetype.Offroad)
             {
-                raodType = 1;
-                raod = true;
+                nodeType = 1;
+                offroad = true;
             }
 
             if (roadtype == Nodetype.Water)
-                raodType = 3;
+                nodeType = 3;
 
 
 
-            int node = Function.Call<int>(Hash.GET_NTH_CLOSEST_VEHICLE_NODE_ID, desiredPos.X, desiredPos.Y, desiredPos.Z, raodRange, raodType, 300f, 300f);
+            int node = Function.Call<int>(Hash.GET_NTH_CLOSEST_VEHICLE_NODE_ID, desiredPos.X, desiredPos.Y, desiredPos.Z, nodeIndex, nodeType, 300f, 300f);
 
             // Only Offroad widens the search, stepping to the next-closest node until a valid one
             // turns up or the index reaches 500. The other types use the first node even if it is
             // invalid.
-            if (raod)
+            if (offroad)
             {
-                while (!Function.Call<bool>(Hash.IS_VEHICLE_NODE_ID_VALID, node) && raodRange < 500)
+                while (!Function.Call<bool>(Hash.IS_VEHICLE_NODE_ID_VALID, node) && nodeIndex < 500)
                 {
-                    raodRange++;
-                    node = Function.Call<int>(Hash.GET_NTH_CLOSEST_VEHICLE_NODE_ID, desiredPos.X, desiredPos.Y, desiredPos.Z, raodRange, raodType, 300f, 300f);
+                    nodeIndex++;
+                    node = Function.Call<int>(Hash.GET_NTH_CLOSEST_VEHICLE_NODE_ID, desiredPos.X, desiredPos.Y, desiredPos.Z, nodeIndex, nodeType, 300f, 300f);
                 }
             }
 
@@ -971,13 +971,13 @@ namespace GTAO_TheGunVanInSP
             ifruit.SetWallpaper(new iFruitAddon2.Wallpaper("char_facebook"));
             // Replaces the wallpaper set on the line above, so only this one shows.
             ifruit.SetWallpaper(iFruitAddon2.Wallpaper.BadgerDefault);
-            iFruitContact aliveAssociates = new iFruitContact("Gun Van");
-            aliveAssociates.Answered += loadMenu;
-            aliveAssociates.DialTimeout = 3000;
-            aliveAssociates.Active = true;
-            aliveAssociates.Icon = new ContactIcon("CHAR_GANGAPP");
-            aliveAssociates.Name = "Gun Van";
-            ifruit.Contacts.Add(aliveAssociates);
+            iFruitContact gunVanContact = new iFruitContact("Gun Van");
+            gunVanContact.Answered += loadMenu;
+            gunVanContact.DialTimeout = 3000;
+            gunVanContact.Active = true;
+            gunVanContact.Icon = new ContactIcon("CHAR_GANGAPP");
+            gunVanContact.Name = "Gun Van";
+            ifruit.Contacts.Add(gunVanContact);
             Tick += OnTick;
             
             Aborted += OnShutdown;
@@ -1020,7 +1020,7 @@ namespace GTAO_TheGunVanInSP
 
             for (int i = 0; i < helpText.Length; i += maxLength)
             {
-                // Passes a portion of the _helpText string to the game.
+                // Passes a portion of the helpText string to the game.
                 Function.Call(Hash.ADD_TEXT_COMPONENT_SUBSTRING_PLAYER_NAME, helpText.Substring(i, Math.Min(maxLength, helpText.Length - i)));
             }
             Function.Call(Hash.END_TEXT_COMMAND_DISPLAY_HELP, 0, 0, 1, Shape);
