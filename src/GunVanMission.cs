@@ -1044,7 +1044,7 @@ namespace GTAO_TheGunVanInSP
         {
             var distance = Function.Call<float>(Hash.VDIST2, _1.X, _1.Y, _1.Z, _2.X, _2.Y, _2.Z);
             distance = (float)Math.Sqrt(distance);
-            return (float)distance;
+            return distance;
         }
         public Vehicle SellerVehicle;
         public bool SellerDrivingToPlayer;
@@ -1247,7 +1247,7 @@ namespace GTAO_TheGunVanInSP
                         HKHModHelperNew.Class1.DisplayGun = true;
                         HKHModHelperNew.Class1.GunOffset = new Vector3(0, 0, 0);
                         HKHModHelperNew.Class1.DisplayGun = true;
-                        HKHModHelperNew.Class1.GunHeading = GTAO_GunVan_Objects.Entities[2].Entity.Heading + 0;
+                        HKHModHelperNew.Class1.GunHeading = GTAO_GunVan_Objects.Entities[2].Entity.Heading;
                         HKHModHelperNew.Class1.GunLockerMarker = new Vector3(GTAO_GunVan_Objects.Entities[2].Entity.Position.X, GTAO_GunVan_Objects.Entities[2].Entity.Position.Y, GTAO_GunVan_Objects.Entities[2].Entity.Position.Z - 0.1f);
 
 
@@ -1296,7 +1296,7 @@ namespace GTAO_TheGunVanInSP
                         HKHModHelperNew.Class1.DisplayGun = true;
                         HKHModHelperNew.Class1.GunOffset = new Vector3(0, 0, 0);
                         HKHModHelperNew.Class1.DisplayGun = true;
-                        HKHModHelperNew.Class1.GunHeading = Callable_GunVan_Objects.Entities[2].Entity.Heading + 0;
+                        HKHModHelperNew.Class1.GunHeading = Callable_GunVan_Objects.Entities[2].Entity.Heading;
                         HKHModHelperNew.Class1.GunLockerMarker = new Vector3(Callable_GunVan_Objects.Entities[2].Entity.Position.X, Callable_GunVan_Objects.Entities[2].Entity.Position.Y, Callable_GunVan_Objects.Entities[2].Entity.Position.Z - 0.1f);
 
                     }
