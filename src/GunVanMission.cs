@@ -1246,7 +1246,6 @@ namespace GTAO_TheGunVanInSP
                     {
                         HKHModHelperNew.Class1.DisplayGun = true;
                         HKHModHelperNew.Class1.GunOffset = new Vector3(0, 0, 0);
-                        HKHModHelperNew.Class1.DisplayGun = true;
                         HKHModHelperNew.Class1.GunHeading = GTAO_GunVan_Objects.Entities[2].Entity.Heading;
                         HKHModHelperNew.Class1.GunLockerMarker = new Vector3(GTAO_GunVan_Objects.Entities[2].Entity.Position.X, GTAO_GunVan_Objects.Entities[2].Entity.Position.Y, GTAO_GunVan_Objects.Entities[2].Entity.Position.Z - 0.1f);
 
@@ -1259,15 +1258,10 @@ namespace GTAO_TheGunVanInSP
 
                         if (Game.IsControlJustPressed(GTA.Control.Context))
                         {
-                            // This repeats the check just above and adds no condition.
-                            if (Game.IsControlJustPressed(GTA.Control.Context))
-                            {
-                                // Only opens the menu; pressing the key with the menu shown does
-                                // nothing here.
-                                if (!weaponsMenu.Visible)
-                                    weaponsMenu.Visible = !weaponsMenu.Visible;
-
-                            }
+                            // Only opens the menu; pressing the key with the menu shown does
+                            // nothing here.
+                            if (!weaponsMenu.Visible)
+                                weaponsMenu.Visible = !weaponsMenu.Visible;
 
                         }
 
@@ -1295,7 +1289,6 @@ namespace GTAO_TheGunVanInSP
                     {
                         HKHModHelperNew.Class1.DisplayGun = true;
                         HKHModHelperNew.Class1.GunOffset = new Vector3(0, 0, 0);
-                        HKHModHelperNew.Class1.DisplayGun = true;
                         HKHModHelperNew.Class1.GunHeading = Callable_GunVan_Objects.Entities[2].Entity.Heading;
                         HKHModHelperNew.Class1.GunLockerMarker = new Vector3(Callable_GunVan_Objects.Entities[2].Entity.Position.X, Callable_GunVan_Objects.Entities[2].Entity.Position.Y, Callable_GunVan_Objects.Entities[2].Entity.Position.Z - 0.1f);
 
@@ -1306,12 +1299,8 @@ namespace GTAO_TheGunVanInSP
 
                         if (Game.IsControlJustPressed(GTA.Control.Context))
                         {
-                            if (Game.IsControlJustPressed(GTA.Control.Context))
-                            {
-                                if (!weaponsMenu.Visible)
-                                    weaponsMenu.Visible = !weaponsMenu.Visible;
-
-                            }
+                            if (!weaponsMenu.Visible)
+                                weaponsMenu.Visible = !weaponsMenu.Visible;
 
                         }
 
